@@ -1,0 +1,57 @@
+using System.Diagnostics;
+using System.Reflection;
+using Common.Process;
+using Logging.Api;
+
+namespace Common.ProductExecutable
+{
+    public class MainAppClient
+    {
+        /// <summary>
+        /// First asks the app to close through its main window. If the process still runs at the
+        /// second check, taskkill kills it together with its child processes.
+        /// </summary>
+        public void KillProcess()
+        {
+            if (new ProcessExistsComputer().ExistsProcess("passwordexposuretest.exe"))
+            {
+                var windowsApp_GentleCloser = new WindowsGuiApp_GentleCloser();
+                windowsApp_GentleCloser.TryCloseApp("passwordexposuretest.exe");
+            }
+
+            if (new ProcessExistsComputer().ExistsProcess("passwordexposuretest.exe"))
+            {
+                new ProcessKiller().KillProcessTree_UsingTaskkillexe("passwordexposuretest.exe");
+            }
+        }
+    }
+
+    // Because no command line exists to kill GUI application nicely (when other means fail):
+    public class WindowsGuiApp_GentleCloser
+    {
+        public void TryCloseApp(string process_FileName)
+        {
+            try
+            {
+                // GetProcessesByName takes the name without ".exe".
+                foreach (System.Diagnostics.Process process in System.Diagnostics.Process.GetProcessesByName(System.IO.Path.GetFileNameWithoutExtension(process_FileName)))
+                {
+                    Logger.Information($"Closing process {process.Id}.");
+                    // Returns false when there is no main window. It only posts a close request
+                    // and does not wait.
+                    bool ret = process.CloseMainWindow();
+                    // Close frees this handle only. It does not end the process.
+                    process.Close();
+                    Logger.Information($"Done closing process. Result of close {ret}.");
+                }
+            }
+            catch (System.Exception e)
+            {
+                Logger.Error(e);
+                // Swallow it.
+            }
+        }
+
+        private static readonly ILogger Logger = LoggerFactory.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+    }
+}
