@@ -18,6 +18,27 @@ namespace Tests
         public static string LogFile(string processName = null) =>
             Path.Combine(new ExoticDirectories().GetDataDir_Parent_LogsDir(), (processName ?? Process.GetCurrentProcess().ProcessName) + ".log");
 
+        public static string NewTempDirectory()
+        {
+            string directory = Path.Combine(Path.GetTempPath(), "pet-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(directory);
+            return directory;
+        }
+
+        /// <summary>
+        /// Starts the main app stand-in, passwordexposuretest.exe, and waits until it runs.
+        /// </summary>
+        public static Process StartMainApp()
+        {
+            var process = Process.Start(new ProcessStartInfo(Path.Combine(BinDirectory, "passwordexposuretest.exe")) { UseShellExecute = false });
+            for (int i = 0; i < 100 && Process.GetProcessesByName("passwordexposuretest").Length == 0; i++)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+
+            return process;
+        }
+
         /// <summary>
         /// The lines that the action adds to the log of a process.
         /// </summary>

@@ -9,7 +9,7 @@ namespace Common.Store
     {
         public void Write(OptionalVulnerabilitiesSetting settings)
         {
-            StoreInDataDir storeInDataDir = new StoreInDataDir(ProductPathSymbolicName.VerifyTraining_VulnerabilitiesSetting);
+            StoreInDataDir storeInDataDir = new StoreInDataDir(ProductPathSymbolicName.DATADIR_ignorevulnerabilitiesDOTtxt);
 
             // An empty list becomes empty text, and WriteString deletes the file for empty text.
             if (settings == null || settings.Vulnerabilities.Count == 0)
@@ -26,7 +26,7 @@ namespace Common.Store
         public OptionalVulnerabilitiesSetting Read()
         {
             OptionalVulnerabilitiesSetting settings = new OptionalVulnerabilitiesSetting();
-            StoreInDataDir storeInDataDir = new StoreInDataDir(ProductPathSymbolicName.VerifyTraining_VulnerabilitiesSetting);
+            StoreInDataDir storeInDataDir = new StoreInDataDir(ProductPathSymbolicName.DATADIR_ignorevulnerabilitiesDOTtxt);
             string text = storeInDataDir.ReadString();
             ExtractorFromString extractor = new ExtractorFromString();
             // A missing or empty file gives a setting with an empty list, never null.

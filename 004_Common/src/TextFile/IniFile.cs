@@ -32,10 +32,10 @@ namespace Common.TextFile
                 this.fileContent = File.ReadAllText(this.filePath);
             }
 
-            // A line break must come before the key, so a key on the first line is never matched.
-            // The value runs to the next line break or to the end of the file. Matching is ordinal
-            // and case-sensitive.
-            result = new ExtractorFromString().GetStringBetween(this.fileContent, Environment.NewLine + keyName + "=", Environment.NewLine);
+            // A line break must come before the key; one is put before the content so a key on the
+            // first line is matched too. The value runs to the next line break or to the end of the
+            // file. Matching is ordinal and case-sensitive.
+            result = new ExtractorFromString().GetStringBetween(Environment.NewLine + this.fileContent, Environment.NewLine + keyName + "=", Environment.NewLine);
             return result;
         }
 
