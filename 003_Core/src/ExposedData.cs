@@ -159,10 +159,9 @@ namespace Core
             // Identities with neither breaches nor pages are not indexed.
             if (categoryAndDescriptionId != null)
             {
-                // Add throws on a duplicate key, so a second identity with the same lower-cased
-                // e-mail or name pair throws out of the parse loop, the constructor logs the
-                // exception, and later identities are never indexed.
-                this.exposedDataEntries.Add(identityKey.ToLowerInvariant(), categoryAndDescriptionId);
+                // A second identity with the same lower-cased e-mail or name pair replaces the
+                // first, and the identities after it are still indexed.
+                this.exposedDataEntries[identityKey.ToLowerInvariant()] = categoryAndDescriptionId;
             }
         }
 
