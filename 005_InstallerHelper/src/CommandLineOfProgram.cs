@@ -20,6 +20,9 @@ namespace InstallerHelper
 
       // Remove the password.
       commandLineForLogging = stringReplacer.ReplaceStringBetween(commandLineForLogging, "--WindowsService_Data1 \"", "\"", "***", true);
+      // Mono rebuilds the command line from the arguments and quotes only those with blanks, so
+      // the password may also stand without quotes, up to the next blank.
+      commandLineForLogging = stringReplacer.ReplaceStringBetween(commandLineForLogging, "--WindowsService_Data1 ", " ", "***", true);
 
       return commandLineForLogging;
     }

@@ -24,8 +24,8 @@ namespace InstallerHelper.OP
             Directory.CreateDirectory(dirPath);
 
             // Missing source files are skipped, so the backup can be empty.
-            CopyFromDataDirToDataBackupDir_OneFile(ProductPathSymbolicName.ProductStateFile);
-            CopyFromDataDirToDataBackupDir_OneFile(ProductPathSymbolicName.CallHomeStateFile);
+            CopyFromDataDirToDataBackupDir_OneFile(ProductPathSymbolicName.DATADIR_licenseDOTtxt);
+            CopyFromDataDirToDataBackupDir_OneFile(ProductPathSymbolicName.DATADIR_General_callhomesettingsDOTxml);
 
             Logger.Debug($"<< Copied files from <DataDir> to '{dirPath}'.");
         }
@@ -61,7 +61,7 @@ namespace InstallerHelper.OP
             if (Directory.Exists(dirPath))
             {
                 // As at 18.2.2 it is an error to re-submit a failed call before seven days have passed
-                CopyFromDataBackupDirToDataDir_OneFile(ProductPathSymbolicName.CallHomeStateFile);
+                CopyFromDataBackupDirToDataDir_OneFile(ProductPathSymbolicName.DATADIR_General_callhomesettingsDOTxml);
 
                 Logger.Debug($"Copied files from '{dirPath}' to <DataDir>.");
             }

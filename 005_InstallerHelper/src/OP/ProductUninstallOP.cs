@@ -19,7 +19,7 @@ namespace InstallerHelper.OP
             Logger.Debug($">>");
 
             // If uninstall steps hang, the watchdog is given five minutes, 5 * 60 * 1000 ms.
-            using (var watchdog = new Watchdog_SelfKiller(maxTime: 5 * 60 * 1000))
+            using (var watchdog = new Watchdog_SelfKiller(countOfMillisecondsThisProcessIsAllowedToRun: 5 * 60 * 1000))
             {
                 watchdog.Start();
 
@@ -31,7 +31,7 @@ namespace InstallerHelper.OP
                 // the product directory is deleted below.
                 DoTheRest();
 
-                new BestEffortFileManagement().TryDeleteDirectoryRecursive(new ProductPaths().GetDirectoryPath(ProductPathSymbolicName.ProductDir), 10);
+                new BestEffortFileManagement().TryDeleteDirectoryRecursive(new ProductPaths().GetDirectoryPath(ProductPathSymbolicName.DATADIR), 10);
 
                 watchdog.Stop();
             }
@@ -41,7 +41,7 @@ namespace InstallerHelper.OP
 
         void DoTheRest()
         {
-            CallHomeManagerState callHomeState = new CallHomeRepository(new ProductPaths().GetFilePath(ProductPathSymbolicName.CallHomeRepositoryFile)).Load();
+            CallHomeManagerState callHomeState = new CallHomeRepository(new ProductPaths().GetFilePath(ProductPathSymbolicName.DATADIR_General_callhomesettingsDOTxml)).Load();
 
             // A failed license release is only logged, and uninstall goes on.
             if (!new CallHomeManager(callHomeState).RemoveLicense())
