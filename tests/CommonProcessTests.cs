@@ -81,7 +81,7 @@ namespace Tests
             string log = TestFiles.LogDuring(() => new TroubleshooterCaller().StopProcesses());
             Assert.True(process.WaitForExit(10000));
             Assert.Contains("pettroubleshooter.exe\" --StopProcesses", log);
-            Assert.Contains("Stopped the processes of the product.", log);
+            Assert.Contains("Stopping the processes of the product.", log);
         }
     }
 }

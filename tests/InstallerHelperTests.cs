@@ -76,7 +76,7 @@ namespace Tests
             var mainApp = TestFiles.StartMainApp();
             Assert.Equal(0, Run("--StopProductProcesses", out string log));
             Assert.True(mainApp.WaitForExit(10000));
-            Assert.Contains("Stopped the processes of the product.", log);
+            Assert.Contains("Stopping the processes of the product.", log);
         }
 
         [Fact]
@@ -155,7 +155,7 @@ namespace Tests
         }
 
         [Fact]
-        public void SetRightIsFalseForAnUnknownAccount()
+        public void SetRightFailsForAnUnknownAccountAndSucceedsForThisUser()
         {
             Assert.False(new WindowsLsaAccountRights().SetRight("no-such-account-4711", "SeServiceLogonRight"));
             Assert.True(new WindowsLsaAccountRights().SetRight(Environment.UserName, "SeServiceLogonRight"));

@@ -29,7 +29,8 @@ namespace Tests
         [Fact]
         public void MissingFileIsNotValid()
         {
-            Assert.False(new DigitalSignatureVerifier().IsValid(Path.Combine(Path.GetTempPath(), "no-such-file.exe")));
+            string log = TestFiles.LogDuring(() => Assert.False(new DigitalSignatureVerifier().IsValid(Path.Combine(Path.GetTempPath(), "no-such-file.exe"))));
+            Assert.Contains("ERROR Verifier.DigitalSignatureVerifier  System.IO.FileNotFoundException", log);
         }
 
         [Fact]
