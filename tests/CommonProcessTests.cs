@@ -29,7 +29,7 @@ namespace Tests
         }
 
         [Fact]
-        public void StartedBatchFileDeletesItself()
+        public void StartedBatchFileContentRuns()
         {
             string marker = Path.Combine(TestFiles.NewTempDirectory(), "marker.txt");
             File.WriteAllText(marker, "x");

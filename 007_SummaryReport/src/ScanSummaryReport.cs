@@ -24,7 +24,7 @@ namespace SummaryReport {
         /// <summary>
         /// One point per weakness type; without scan results every count is zero.
         /// </summary>
-        public static List<DistributionChartByWeaknessTypeModel> GetDistributionByWeaknessType(SummaryReportModel model) {
+        private static List<DistributionChartByWeaknessTypeModel> GetDistributionByWeaknessType(SummaryReportModel model) {
             return new List<DistributionChartByWeaknessTypeModel> {
                 Point(Properties.Resources.IDS_WeakPassword, model?.AccountsWithWeakPassword, InternalSettings.IDS_ChartWeaknessType_WeakPasswordColor),
                 Point(Properties.Resources.IDS_NonUniquePassword, model?.AccountsWithNonUniquePassword, InternalSettings.IDS_ChartWeaknessType_NonUniquePasswordColor),
