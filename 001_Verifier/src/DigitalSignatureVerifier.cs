@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Logging.Api;
+using Pinvoke;
 
 namespace Verifier
 {
@@ -179,10 +180,10 @@ namespace Verifier
             try
             {
                 // Extract the information of the digital signature certificate.
-                var cert = new X509Certificate2(filePath);
+                using var cert = new X509Certificate2(filePath);
 
                 // Build a certificate chain with online revocation checking of the entire chain.
-                var chain = new X509Chain();
+                using var chain = new X509Chain();
                 chain.ChainPolicy.RevocationMode = X509RevocationMode.Online;
                 chain.ChainPolicy.RevocationFlag = X509RevocationFlag.EntireChain;
                 chain.ChainPolicy.VerificationFlags = X509VerificationFlags.NoFlag;
@@ -233,7 +234,15 @@ namespace Verifier
                     }
                 }
 
-                // If there are no errors encountered during certificate chain building using the actual policy, then the certificate is valid. 
+                // Check that the file content has not changed since it was signed.
+                int trustStatus = new WintrustDll().VerifyEmbeddedSignature(filePath);
+                if (trustStatus != 0)
+                {
+                    Logger.Error($"The digital signature of the file is not valid (0x{trustStatus:X8}).");
+                    return result;
+                }
+
+                // If there are no errors encountered during certificate chain building using the actual policy and the file is unchanged, then the certificate is valid. 
                 result = true;
             }
             catch (Exception ex)
