@@ -112,10 +112,11 @@ namespace Tests
         [InlineData("--WindowsService_Data1 secret-pw")]
         [InlineData("--WindowsService_Data1 \"secret pw\"")]
         [InlineData("--WindowsService_Data1 '\"secret-pw\"'")]
-        public void PasswordNeverReachesTheLog(string password)
+        [InlineData("--ApiToken secret-token --LicenseString secret-licence")]
+        public void SecretsNeverReachTheLog(string secrets)
         {
-            Assert.Equal(0, Run("--UpdateX86Files " + password, out string log));
-            Assert.Contains("--WindowsService_Data1 ", log);
+            Assert.Equal(0, Run("--UpdateX86Files " + secrets, out string log));
+            Assert.Contains(secrets.Split(' ')[0] + " ***", log);
             Assert.DoesNotContain("secret", log);
         }
 

@@ -10,12 +10,12 @@ namespace InstallerHelper
   internal class ActionForCommandLineArgument
   {
     //-------------------------------------------------------------------------
-    public void ActionForCommandLineArgument_UpdateX86Files()
+    public bool ActionForCommandLineArgument_UpdateX86Files()
     {
       Logger.Debug(">>");
 
-      // Any failure, including a missing x86 directory, is only logged; the method returns
-      // normally, so the caller's exit code is unaffected.
+      // Any failure, including a missing x86 directory, is logged and returns false, so the caller
+      // reports an error.
       try
       {
         // Windows Installer stores PET 32 bit in the PET 64 bit directory.
@@ -50,7 +50,10 @@ namespace InstallerHelper
       catch (Exception exception)
       {
         Logger.Error(exception);
+        return false;
       }
+
+      return true;
     }
     //-------------------------------------------------------------------------
     private static readonly ILogger Logger = LoggerFactory.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);

@@ -18,11 +18,15 @@ namespace InstallerHelper
       string commandLineForLogging = commandLine;
       StringReplacer stringReplacer = new StringReplacer();
 
-      // Remove the password.
+      // Remove the password, the API token and the license string.
       commandLineForLogging = stringReplacer.ReplaceStringBetween(commandLineForLogging, "--WindowsService_Data1 \"", "\"", "***", true);
+      commandLineForLogging = stringReplacer.ReplaceStringBetween(commandLineForLogging, "--ApiToken \"", "\"", "***", true);
+      commandLineForLogging = stringReplacer.ReplaceStringBetween(commandLineForLogging, "--LicenseString \"", "\"", "***", true);
       // Mono rebuilds the command line from the arguments and quotes only those with blanks, so
-      // the password may also stand without quotes, up to the next blank.
+      // these values may also stand without quotes, up to the next blank.
       commandLineForLogging = stringReplacer.ReplaceStringBetween(commandLineForLogging, "--WindowsService_Data1 ", " ", "***", true);
+      commandLineForLogging = stringReplacer.ReplaceStringBetween(commandLineForLogging, "--ApiToken ", " ", "***", true);
+      commandLineForLogging = stringReplacer.ReplaceStringBetween(commandLineForLogging, "--LicenseString ", " ", "***", true);
 
       return commandLineForLogging;
     }

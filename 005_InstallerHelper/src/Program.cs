@@ -71,15 +71,15 @@ namespace InstallerHelper
       else if (Environment.CommandLine.Contains("--UpdateX86Files"))
       {
         ActionForCommandLineArgument actionForCommandLineArgument = new ActionForCommandLineArgument();
-        actionForCommandLineArgument.ActionForCommandLineArgument_UpdateX86Files();
+        actionResult = actionForCommandLineArgument.ActionForCommandLineArgument_UpdateX86Files() ? ExitCode_Success : ExitCode_GeneralError;
       }
       else if (Environment.CommandLine.Contains("--StopProductProcesses"))
       {
         // MSI Installer executes this before installing.
         // MSI Installer executes this before updating.
         OP.ProductUninstallOP productUninstallOP = new OP.ProductUninstallOP();
-        // Only this action sets a non-success exit code; the x86 update and uninstall always
-        // report success.
+        // This action and the x86 update can set a non-success exit code; uninstall always
+        // reports success.
         actionResult = productUninstallOP.ActionForCommandLineStopProductProcesses();
       }
       else if (commandLine.Is_Uninstall())

@@ -43,17 +43,17 @@ namespace InstallerHelper
     {
       CancellationToken cancellationToken = (CancellationToken)obj;
 
-      DateTime updateThreadStartingTimeUtc = DateTime.Now;
+      DateTime updateThreadStartingTimeUtc = DateTime.UtcNow;
       // Polling every 250 ms means Stop can wait up to about a quarter second, and the kill can
       // come up to that late.
-      while ((DateTime.Now - updateThreadStartingTimeUtc).TotalMilliseconds < countOfMillisecondsThisProcessIsAllowedToRun && !cancellationToken.IsCancellationRequested)
+      while ((DateTime.UtcNow - updateThreadStartingTimeUtc).TotalMilliseconds < countOfMillisecondsThisProcessIsAllowedToRun && !cancellationToken.IsCancellationRequested)
       {
         Thread.Sleep(250);
       }
 
       // The time is checked again so a cancel that arrives after the loop ends does not kill the
       // process.
-      if ((DateTime.Now - updateThreadStartingTimeUtc).TotalMilliseconds >= countOfMillisecondsThisProcessIsAllowedToRun && !cancellationToken.IsCancellationRequested)
+      if ((DateTime.UtcNow - updateThreadStartingTimeUtc).TotalMilliseconds >= countOfMillisecondsThisProcessIsAllowedToRun && !cancellationToken.IsCancellationRequested)
       {
         Logger.Error(String.Format("The countOfMillisecondsThisProcessIsAllowedToRun {0} have passed. Killing this process.", countOfMillisecondsThisProcessIsAllowedToRun));
 

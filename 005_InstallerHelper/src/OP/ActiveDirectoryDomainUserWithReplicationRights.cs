@@ -111,10 +111,10 @@ namespace InstallerHelper.OP
       // Replication-Get-Changes
       Guid replicatingChangesGuid = new Guid("1131f6aa-9c07-11d1-f79f-00c04fc2dcd2");
 
-      DirectoryEntry directoryEntry = new DirectoryEntry("LDAP://" + computerInDomain);
+      using DirectoryEntry directoryEntry = new DirectoryEntry("LDAP://" + computerInDomain);
       // The user name is escaped before going into the filter so characters such as * or ( are
       // matched literally and cannot change the query.
-      DirectorySearcher directorySearcher = new DirectorySearcher(directoryEntry,
+      using DirectorySearcher directorySearcher = new DirectorySearcher(directoryEntry,
         "(&(objectCategory=user)(samAccountName=" + EscapeLdapFilterValue(samAccountName_UserNameWithoutDomain) + "))",
         new[] { "distinguishedName", "objectSid" });
       SearchResult searchResult = directorySearcher.FindOne();
@@ -146,11 +146,12 @@ namespace InstallerHelper.OP
       Logger.Debug("Reading extra properties for user.");
 
       // Groups of the user, including nested groups.
-      directorySearcher = new DirectorySearcher(new DirectoryEntry("LDAP://" + userDistinguishedName),
+      using DirectoryEntry userEntry = new DirectoryEntry("LDAP://" + userDistinguishedName);
+      using DirectorySearcher groupsSearcher = new DirectorySearcher(userEntry,
         "(objectClass=*)",
         new[] { "tokenGroupsNoGCAcceptable" },
         SearchScope.Base);
-      searchResult = directorySearcher.FindOne();
+      searchResult = groupsSearcher.FindOne();
       if (searchResult == null)
       {
         throw new KeyNotFoundException("Cannot find entry related to groups for user '" + samAccountName_UserNameWithoutDomain + "'.");
@@ -169,7 +170,7 @@ namespace InstallerHelper.OP
         .OfType<object>()
         .Select(g => new SecurityIdentifier(g as byte[], 0).ToString()));
 
-      DirectoryEntry domainEntry = new DirectoryEntry("LDAP://" + computerInDomain)
+      using DirectoryEntry domainEntry = new DirectoryEntry("LDAP://" + computerInDomain)
       { Options = { SecurityMasks = SecurityMasks.Dacl } };
       domainEntry.RefreshCache();
       ActiveDirectorySecurity domainSecurityObject = domainEntry.ObjectSecurity;

@@ -97,6 +97,7 @@ namespace InstallerHelper.OP
                     lsaErrorCode = NativeMethods.LsaNtStatusToWinError
                                             (NativeMethods.LsaAddAccountRights
                                                     (policyHandle: lsaHandle, AccountSid: pSid, UserRights: userRights, CountOfRights: 1));
+                    Marshal.FreeHGlobal(userRights[0].Buffer);
 
                     if (lsaErrorCode != 0)
                     {
@@ -110,10 +111,9 @@ namespace InstallerHelper.OP
 
                     NativeMethods.LsaClose(lsaHandle);
                 }
-
-                // pSid is freed only when the lookup succeeded.
-                Marshal.FreeHGlobal(pSid);
             }
+
+            Marshal.FreeHGlobal(pSid);
 
             Logger.Information($"<< '{accountName}' '{privilegeName}' result {result}");
             return result;
