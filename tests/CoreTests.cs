@@ -86,7 +86,8 @@ namespace Tests
             { 'email': 'nobody@corp.example.com' },
             { 'firstName': 'BOB', 'lastName': 'LEE', 'breaches': [
                 { 'name': 'Old', 'description': 'x', 'dataClasses': [ 'Passwords' ], 'modifiedDate': '2020-01-01T00:00:00' } ] },
-            { 'email': 'dora@corp.example.com', 'pages': [ 'page' ] } ] }";
+            { 'email': 'dora@corp.example.com', 'pages': [ 'page' ], 'breaches': [
+                { 'name': 'Marks', 'description': 'Line one\n<b>two</b>, <i>three</i>. So a &lt; b', 'dataClasses': [ 'Names' ], 'modifiedDate': '2022-01-01T00:00:00' } ] } ] }";
 
         [Fact]
         public void ExposedIdentitiesAreIndexedWithCategoriesAndLatestBreach()
@@ -110,6 +111,8 @@ namespace Tests
             Assert.Equal(Tuple.Create(new DateTime(2019, 3, 1), "Old leak"), exposed.GetBreachDescriptionAndTimeStamp("Old"));
             Assert.Equal("See details(https://x.example) here", exposed.GetBreachDescriptionAndTimeStamp("New").Item2);
             Assert.Null(exposed.GetBreachDescriptionAndTimeStamp("Partial"));
+            // Line breaks, punctuation between tags and an encoded '<' are kept as text.
+            Assert.Equal("Line one\ntwo, three. So a < b", exposed.GetBreachDescriptionAndTimeStamp("Marks").Item2);
         }
     }
 }

@@ -14,12 +14,9 @@ namespace Core
 
             Regex nextLineRx = new Regex(@"<(br|BR)\s{0,1}\/{0,1}>", RegexOptions.Multiline);
             Regex htmlRx = new Regex(@"<[^>]*(>|$)", RegexOptions.Multiline);
-            Regex htmlSpaceRx = new Regex(@"(>|$)(\W|\n|\r)+<", RegexOptions.Multiline);
+            Regex htmlSpaceRx = new Regex(@">\s+<", RegexOptions.Multiline);
 
             string res = htmlString;
-
-            // Decode html specific characters
-            res = WebUtility.HtmlDecode(res);            
 
             // Replace links tags
             res = ProcessAnchors(res);
@@ -32,6 +29,9 @@ namespace Core
 
             // Remove html tags
             res = htmlRx.Replace(res, string.Empty);
+
+            // Decode html specific characters after the tags are gone, so an encoded '<' stays text
+            res = WebUtility.HtmlDecode(res);
 
             return res;
         }
@@ -57,7 +57,7 @@ namespace Core
 
             var url = chunk.Substring(0, chunk.IndexOf("\""));
             // The link text replaces the tag, with the address in brackets: "Site(x.com) more".
-            var body = chunk.Substring(chunk.IndexOf("\">") + "\">".Length).Replace("</a>", string.Format("({0})", url));
+            var body = chunk.Substring(chunk.IndexOf(">", url.Length) + ">".Length).Replace("</a>", string.Format("({0})", url));
             return body;
         }
     }
