@@ -37,9 +37,13 @@ namespace Common.ProductExecutable
                 foreach (System.Diagnostics.Process process in System.Diagnostics.Process.GetProcessesByName(System.IO.Path.GetFileNameWithoutExtension(process_FileName)))
                 {
                     Logger.Information($"Closing process {process.Id}.");
-                    // Returns false when there is no main window. It only posts a close request
-                    // and does not wait.
+                    // Returns false when there is no main window. It only posts a close request,
+                    // so the app is given 30 seconds to close before the caller checks again.
                     bool ret = process.CloseMainWindow();
+                    if (ret)
+                    {
+                        process.WaitForExit(30 * 1000);
+                    }
                     // Close frees this handle only. It does not end the process.
                     process.Close();
                     Logger.Information($"Done closing process. Result of close {ret}.");
