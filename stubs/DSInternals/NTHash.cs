@@ -1,5 +1,5 @@
 // Stand-in for DSInternals.Common (not served by any registry here), with only the member that
-// 003_Core's BreachData calls; the MD4 is BouncyCastle's.
+// Core's BreachData calls; the MD4 is BouncyCastle's.
 using System.Text;
 using Org.BouncyCastle.Crypto.Digests;
 

@@ -1,5 +1,5 @@
 // Stand-in for DevExpress XtraCharts (not served by any registry here), with only the members that
-// 007_SummaryReport calls: a chart's series of points and its legend, kept as data, not drawn.
+// SummaryReport calls: a chart's series of points and its legend, kept as data, not drawn.
 using System.Collections.Generic;
 using System.Drawing;
 

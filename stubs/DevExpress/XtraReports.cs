@@ -1,5 +1,5 @@
 // Stand-in for DevExpress XtraReports (a report designer and renderer, not served by any registry
-// here), with only the members that 007_SummaryReport calls. CreateDocument raises the report's
+// here), with only the members that SummaryReport calls. CreateDocument raises the report's
 // BeforePrint event, so the report's own code fills it; nothing is rendered.
 using System;
 using DevExpress.XtraCharts;

@@ -1,5 +1,5 @@
 /*
- * Stand-in for the Windows API functions that 009_Pinvoke calls (user32, kernel32, netapi32,
+ * Stand-in for the Windows API functions that Pinvoke calls (user32, kernel32, netapi32,
  * advapi32). Built by stubs/env into stubs/build/libwinapi.so and linked as libuser32.so, libnetapi32.so,
  * libadvapi32.so (LD_LIBRARY_PATH) and libkernel32.so (LD_PRELOAD, since Mono maps kernel32 to the
  * process itself). This machine has no window, no domain and no LSA: the answers say so.
