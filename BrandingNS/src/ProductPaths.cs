@@ -32,25 +32,25 @@ namespace BrandingNS
             }
             else if (productPathSymbolicName.ToString().Contains("_"))
             {
-                var productPaths = productPathSymbolicName.ToString();
+                var symbolicName = productPathSymbolicName.ToString();
                 // Files are rejected here; use GetFilePath for them.
-                if(productPaths.Contains("DOT"))
+                if(symbolicName.Contains("DOT"))
                 {
                     throw new ArgumentException("ProductPathSymbolicName contains symbolic names for both directories and files. This method expects the symbolic name of a directory.", nameof(productPathSymbolicName));
                 }
 
                 // Splits at the first underscore, so DATADIR_Config_Files_Default gives root
                 // DATADIR and subpath Config_Files_Default.
-                int i = productPaths.IndexOf("_", StringComparison.OrdinalIgnoreCase);
+                int firstUnderscore = symbolicName.IndexOf("_", StringComparison.OrdinalIgnoreCase);
 
-                var express = productPaths.Substring(0, i);
-                var remaining = productPaths.Substring(i + 1);
+                var root = symbolicName.Substring(0, firstUnderscore);
+                var remaining = symbolicName.Substring(firstUnderscore + 1);
 
-                if(Enum.TryParse(express, out ProductPathSymbolicName productPathSymbolicNameLocal))
+                if(Enum.TryParse(root, out ProductPathSymbolicName rootSymbolicName))
                 {
                     // Recursion ends because the root segment has no underscore and matches one of
                     // the branches above.
-                    result = new UnderscoredPathToPath().ConvertUnderscoredPathToPath(GetDirectoryPath(productPathSymbolicNameLocal), remaining);
+                    result = new UnderscoredPathToPath().ConvertUnderscoredPathToPath(GetDirectoryPath(rootSymbolicName), remaining);
                 }
             }
 
@@ -65,9 +65,9 @@ namespace BrandingNS
         {
             string result = string.Empty;
 
-            var productPaths = productPathSymbolicName.ToString();
+            var symbolicName = productPathSymbolicName.ToString();
 
-            if (!productPaths.Contains("DOT"))
+            if (!symbolicName.Contains("DOT"))
             {
                 throw new ArgumentException("ProductPathSymbolicName contains symbolic names for both directories and files. This method expects the symbolic name of a file.", nameof(productPathSymbolicName));
             }
@@ -75,22 +75,22 @@ namespace BrandingNS
             // Splits at the last underscore so nested directories stay with the directory part:
             // DATADIR_General_domainControllerDOTtxt gives DATADIR_General and
             // domainControllerDOTtxt.
-            int i2 = productPaths.LastIndexOf("_", StringComparison.OrdinalIgnoreCase);
+            int lastUnderscore = symbolicName.LastIndexOf("_", StringComparison.OrdinalIgnoreCase);
 
-            if (i2 >= 0)
+            if (lastUnderscore >= 0)
             {
-                var express2 = productPaths.Substring(0, i2);
-                var remaining2 = productPaths.Substring(i2 + 1);
+                var directoryPart = symbolicName.Substring(0, lastUnderscore);
+                var fileNamePart = symbolicName.Substring(lastUnderscore + 1);
 
-                if (Enum.TryParse(express2, out ProductPathSymbolicName productPathSymbolicNameLocal3))
+                if (Enum.TryParse(directoryPart, out ProductPathSymbolicName directorySymbolicName))
                 {
-                    var dir = GetDirectoryPath(productPathSymbolicNameLocal3);
+                    var dir = GetDirectoryPath(directorySymbolicName);
 
                     // Every "DOT" is replaced, so a file name must spell it only where a dot
                     // belongs.
-                    string remaining3 = remaining2.Replace("DOT", ".");
+                    string fileName = fileNamePart.Replace("DOT", ".");
 
-                    result = Path.Combine(dir, remaining3);
+                    result = Path.Combine(dir, fileName);
                 }
             }
 
@@ -106,19 +106,18 @@ namespace BrandingNS
         {
             string result = string.Empty;
 
-            var productPaths = productPathSymbolicName.ToString();
+            var symbolicName = productPathSymbolicName.ToString();
 
-            if (!productPaths.Contains("DOT"))
+            if (!symbolicName.Contains("DOT"))
             {
                 throw new ArgumentException("ProductPathSymbolicName contains symbolic names for both directories and files. This method expects the symbolic name of a file.", nameof(productPathSymbolicName));
             }
 
-            int i3 = productPaths.LastIndexOf("_", StringComparison.OrdinalIgnoreCase);
+            int lastUnderscore = symbolicName.LastIndexOf("_", StringComparison.OrdinalIgnoreCase);
 
-            if(i3 >= 0)
+            if(lastUnderscore >= 0)
             {
-                var remaining = productPaths.Substring(i3 + 1);
-                result = remaining.Replace("DOT", ".");
+                result = symbolicName.Substring(lastUnderscore + 1).Replace("DOT", ".");
             }
 
             return result;
@@ -132,19 +131,18 @@ namespace BrandingNS
         {
             string result = string.Empty;
 
-            var productPaths = productPathSymbolicName.ToString();
+            var symbolicName = productPathSymbolicName.ToString();
 
-            if (productPaths.Contains("DOT"))
+            if (symbolicName.Contains("DOT"))
             {
                 throw new ArgumentException("ProductPathSymbolicName contains symbolic names for both directories and files. This method expects the symbolic name of a directory.", nameof(productPathSymbolicName));
             }
 
-            int i3 = productPaths.LastIndexOf("_", StringComparison.OrdinalIgnoreCase);
+            int lastUnderscore = symbolicName.LastIndexOf("_", StringComparison.OrdinalIgnoreCase);
 
-            if (i3 >= 0)
+            if (lastUnderscore >= 0)
             {
-                var remaining = productPaths.Substring(i3 + 1);
-                result = remaining;
+                result = symbolicName.Substring(lastUnderscore + 1);
             }
             else
             {
