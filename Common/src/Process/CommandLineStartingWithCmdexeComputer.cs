@@ -1,5 +1,3 @@
-using System;
-
 namespace Common.Process
 {
     internal class CommandLineStartingWithCmdexeComputer
@@ -20,16 +18,14 @@ namespace Common.Process
         {
             // StartsWith(string) is case-sensitive and culture-aware, so "CMD.EXE /c" or a leading
             // space is rejected.
-            bool startsWithCmdExeSlashC = this.commandLineStartingWithCmdexe.StartsWith(CmdExeSlashC);
-            return startsWithCmdExeSlashC;
+            return this.commandLineStartingWithCmdexe.StartsWith(CmdExeSlashC);
         }
 
         public string GetCommandLineArguments()
         {
-            // Cuts only "cmd.exe" and then trims leading white space, since an empty char array
-            // means white space. "cmd.exe /c dir" gives "/c dir".
-            string commandLineArguments = this.commandLineStartingWithCmdexe.Substring(CmdExe.Length).TrimStart(Array.Empty<char>());
-            return commandLineArguments;
+            // Cuts only "cmd.exe" and then trims leading white space. "cmd.exe /c dir" gives
+            // "/c dir".
+            return this.commandLineStartingWithCmdexe.Substring(CmdExe.Length).TrimStart();
         }
         
         /// <summary>

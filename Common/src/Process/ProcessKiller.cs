@@ -1,5 +1,4 @@
 using System;
-using Common.Process;
 
 namespace Common.Process
 {

@@ -33,8 +33,6 @@ namespace Common.Process
                 return textAsStandardStreamStyleString;
             }
 
-            string asIs = textAsStandardStreamStyleString;
-
             // An odd length cannot be whole UTF-16 pairs, so the text stays as it is.
             if (textAsStandardStreamStyleString.Length % 2 == 0)
             {
@@ -45,11 +43,10 @@ namespace Common.Process
                     bytes.Add(currentChar);
                 }
 
-                string s2 = Encoding.Unicode.GetString(bytes.ToArray());
-                return s2;
+                return Encoding.Unicode.GetString(bytes.ToArray());
             }
 
-            return asIs;
+            return textAsStandardStreamStyleString;
         }
 
         private bool AreOnlyEvenCharsBackslashZero(string textAsStandardStreamStyleString)
@@ -65,13 +62,13 @@ namespace Common.Process
             int countToCheck = textAsStandardStreamStyleString.Length > 10 ? 10 : textAsStandardStreamStyleString.Length;
             for (int i = 0; i < countToCheck; ++i)
             {
-                if (i % 2 == 0 && textAsStandardStreamStyleString[i] == (sbyte) '\0')
+                if (i % 2 == 0 && textAsStandardStreamStyleString[i] == '\0')
                 {
                     areOnlyEvenCharsBackslashZero = false;
                     break;
                 }
 
-                if (i % 2 == 1 && textAsStandardStreamStyleString[i] != (sbyte) '\0')
+                if (i % 2 == 1 && textAsStandardStreamStyleString[i] != '\0')
                 {
                     areOnlyEvenCharsBackslashZero = false;
                     break;

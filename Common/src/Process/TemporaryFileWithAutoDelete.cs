@@ -11,8 +11,7 @@ namespace Common.Process
         public TemporaryFileWithAutoDelete(string extension)
         {
             // Needs a dot and at least one more char: ".bat" passes, while "." and "bat" throw.
-            bool cond1 = extension == null || extension.Length < 2 || !extension.StartsWith(".");
-            if (cond1)
+            if (extension == null || extension.Length < 2 || !extension.StartsWith("."))
             {
                 throw new ArgumentException($"Extension must start with '.'. Given extension '{extension}'.", nameof(extension));
             }

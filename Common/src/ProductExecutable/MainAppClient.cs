@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.Reflection;
+using BrandingNS;
 using Common.Process;
 using Logging.Api;
 
@@ -13,15 +14,14 @@ namespace Common.ProductExecutable
         /// </summary>
         public void KillProcess()
         {
-            if (new ProcessExistsComputer().ExistsProcess("passwordexposuretest.exe"))
+            if (new ProcessExistsComputer().ExistsProcess(ProductFileName.MainAppExe))
             {
-                var windowsApp_GentleCloser = new WindowsGuiApp_GentleCloser();
-                windowsApp_GentleCloser.TryCloseApp("passwordexposuretest.exe");
+                new WindowsGuiApp_GentleCloser().TryCloseApp(ProductFileName.MainAppExe);
             }
 
-            if (new ProcessExistsComputer().ExistsProcess("passwordexposuretest.exe"))
+            if (new ProcessExistsComputer().ExistsProcess(ProductFileName.MainAppExe))
             {
-                new ProcessKiller().KillProcessTree_UsingTaskkillexe("passwordexposuretest.exe");
+                new ProcessKiller().KillProcessTree_UsingTaskkillexe(ProductFileName.MainAppExe);
             }
         }
     }
@@ -39,14 +39,14 @@ namespace Common.ProductExecutable
                     Logger.Information($"Closing process {process.Id}.");
                     // Returns false when there is no main window. It only posts a close request,
                     // so the app is given 30 seconds to close before the caller checks again.
-                    bool ret = process.CloseMainWindow();
-                    if (ret)
+                    bool closeRequestPosted = process.CloseMainWindow();
+                    if (closeRequestPosted)
                     {
                         process.WaitForExit(30 * 1000);
                     }
                     // Close frees this handle only. It does not end the process.
                     process.Close();
-                    Logger.Information($"Done closing process. Result of close {ret}.");
+                    Logger.Information($"Done closing process. Result of close {closeRequestPosted}.");
                 }
             }
             catch (System.Exception e)

@@ -1,4 +1,5 @@
 using System.IO;
+using BrandingNS;
 using Common.Process;
 using Logging.Shared;
 
@@ -21,13 +22,13 @@ namespace Common.ProductExecutable
             // The troubleshooter is expected in the same directory as this module.
             return Path.Combine(
                 new DirectoryOfThisModule().GetDirectoryOfThisModule(),
-                "pettroubleshooter.exe");
+                ProductFileName.TroubleshooterExe);
         }
 
         public void EnableVerboseLog(bool doNotRestart = false)
         {
             string pathOfTroubleshooterExe = GetPathOfTroubleshooterExe();
-            string doNotRestart_CommandLineArg = doNotRestart == true ? " --DoNotRestart" : string.Empty;
+            string doNotRestart_CommandLineArg = doNotRestart ? " --DoNotRestart" : string.Empty;
             string commandline = $@"cmd.exe /c ""{pathOfTroubleshooterExe}"" --EnableVerboseLog{doNotRestart_CommandLineArg}";
             new CommandLineProcessStarter().RunCommandLineStartingWithCmdexe(commandline);
         }

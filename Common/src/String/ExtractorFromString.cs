@@ -54,10 +54,8 @@ namespace Common.String
             int startIndex = text.IndexOf(separator, StringComparison.Ordinal);
             if (startIndex >= 0)
             {
-                string ret1 = text.Substring(0, startIndex);
                 // The second item keeps the separator: "k=v=w" with "=" gives ("k", "=v=w").
-                string ret2 = text.Substring(startIndex);
-                return new Tuple<string, string>(ret1, ret2);
+                return new Tuple<string, string>(text.Substring(0, startIndex), text.Substring(startIndex));
             }
             else
             {
@@ -81,10 +79,8 @@ namespace Common.String
             int startIndex = text.IndexOf(separator, StringComparison.Ordinal);
             if (startIndex >= 0)
             {
-                string ret1 = text.Substring(0, startIndex);
                 // "k=v=w" with "=" gives ("k", "v=w").
-                string ret2 = text.Substring(startIndex + separator.Length);
-                return new Tuple<string, string>(ret1, ret2);
+                return new Tuple<string, string>(text.Substring(0, startIndex), text.Substring(startIndex + separator.Length));
             }
             else
             {
@@ -104,9 +100,7 @@ namespace Common.String
             int startIndex = text.LastIndexOf(separator, StringComparison.Ordinal);
             if (startIndex >= 0)
             {
-                string ret1 = text.Substring(0, startIndex);
-                string ret2 = text.Substring(startIndex + separator.Length);
-                return new Tuple<string, string>(ret1, ret2);
+                return new Tuple<string, string>(text.Substring(0, startIndex), text.Substring(startIndex + separator.Length));
             }
             else
             {
