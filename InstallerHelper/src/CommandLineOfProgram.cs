@@ -38,8 +38,8 @@ namespace InstallerHelper
     //-------------------------------------------------------------------------
     public string Get_ApiToken()
     {
-      // Extraction is case-insensitive if the last argument means ignore-case; the value ends at
-      // the next double quote, so it cannot itself contain one.
+      // The value ends at the next double quote, so it cannot itself contain one; without that
+      // quote it runs to the end of the command line.
       string apiToken = new ExtractorFromString().GetStringBetween(commandLine, "--ApiToken \"", "\"", true);
       apiToken = ReplaceUnderscoreWithBlank(apiToken);
       return apiToken;
@@ -157,9 +157,7 @@ namespace InstallerHelper
     public bool HasZeroArguments()
     {
       // Element 0 is the executable path, so a length of 1 means no switches were passed.
-      string[] args = Environment.GetCommandLineArgs();
-      bool atLeast1Argument = (args.Length > 1);
-      return !atLeast1Argument;
+      return Environment.GetCommandLineArgs().Length <= 1;
     }
     //-------------------------------------------------------------------------
     private readonly string commandLine;

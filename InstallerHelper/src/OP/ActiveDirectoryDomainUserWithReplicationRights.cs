@@ -101,17 +101,16 @@ namespace InstallerHelper.OP
     // Replication access rights https://ldapwiki.com/wiki/Wiki.jsp?page=Get-CommonExtendedRight
     private bool DoesUserHaveFullReplicationRights_Throw(string samAccountName_UserNameWithoutDomain)
     {
-      ComputerDomainNameGetter adDomainNameGetter = new ComputerDomainNameGetter();
-      string computerInDomain = adDomainNameGetter.GetComputerDomainName();
+      string computerDomainName = new ComputerDomainNameGetter().GetComputerDomainName();
 
-      Logger.Debug(">> AD domain '" + computerInDomain + "' user name '" + samAccountName_UserNameWithoutDomain + "'");
+      Logger.Debug(">> AD domain '" + computerDomainName + "' user name '" + samAccountName_UserNameWithoutDomain + "'");
 
       // Replication-Get-Changes-All
       Guid replicatingChangesAllGuid = new Guid("1131f6ad-9c07-11d1-f79f-00c04fc2dcd2");
       // Replication-Get-Changes
       Guid replicatingChangesGuid = new Guid("1131f6aa-9c07-11d1-f79f-00c04fc2dcd2");
 
-      using DirectoryEntry directoryEntry = new DirectoryEntry("LDAP://" + computerInDomain);
+      using DirectoryEntry directoryEntry = new DirectoryEntry("LDAP://" + computerDomainName);
       // The user name is escaped before going into the filter so characters such as * or ( are
       // matched literally and cannot change the query.
       using DirectorySearcher directorySearcher = new DirectorySearcher(directoryEntry,
@@ -170,13 +169,13 @@ namespace InstallerHelper.OP
         .OfType<object>()
         .Select(g => new SecurityIdentifier(g as byte[], 0).ToString()));
 
-      using DirectoryEntry domainEntry = new DirectoryEntry("LDAP://" + computerInDomain)
+      using DirectoryEntry domainEntry = new DirectoryEntry("LDAP://" + computerDomainName)
       { Options = { SecurityMasks = SecurityMasks.Dacl } };
       domainEntry.RefreshCache();
       ActiveDirectorySecurity domainSecurityObject = domainEntry.ObjectSecurity;
       if (domainSecurityObject == null)
       {
-        throw new InvalidDataException("Cannot find directory security object for '" + computerInDomain + "'.");
+        throw new InvalidDataException("Cannot find directory security object for '" + computerDomainName + "'.");
       }
 
       Logger.Debug("Deriving result.");
@@ -194,13 +193,13 @@ namespace InstallerHelper.OP
     {
       // Only rules whose object type is the requested right are kept; rules granting broader
       // rights without that object type are not counted.
-      var overallDenyResult = domainSecurityObject.GetAccessRules(includeExplicit: true, includeInherited: true, typeof(NTAccount)).
+      var accessRulesForRight = domainSecurityObject.GetAccessRules(includeExplicit: true, includeInherited: true, typeof(NTAccount)).
         OfType<ActiveDirectoryAccessRule>().
         Where(a => a.ObjectType == extendedRightGuid).ToList();
-      var denyIdentities = overallDenyResult.
+      var denyIdentities = accessRulesForRight.
         Where(a => a.AccessControlType == AccessControlType.Deny).
         Select(a => a.IdentityReference.Translate(typeof(SecurityIdentifier)).ToString());
-      var grantIdentities = overallDenyResult.
+      var grantIdentities = accessRulesForRight.
         Where(a => a.AccessControlType == AccessControlType.Allow).
         Select(a => a.IdentityReference.Translate(typeof(SecurityIdentifier)).ToString());
 

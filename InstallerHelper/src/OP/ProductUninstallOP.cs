@@ -23,13 +23,13 @@ namespace InstallerHelper.OP
             {
                 watchdog.Start();
 
-                (new DataDirAndState()).BeforeUninstall_BackupState();
+                new DataDirAndState().BeforeUninstall_BackupState();
 
                 StopProcesses();
 
                 // The license is released while the call-home repository file still exists, before
                 // the product directory is deleted below.
-                DoTheRest();
+                ReleaseLicense();
 
                 new BestEffortFileManagement().TryDeleteDirectoryRecursive(new ProductPaths().GetDirectoryPath(ProductPathSymbolicName.DATADIR), 10);
 
@@ -39,7 +39,7 @@ namespace InstallerHelper.OP
             Logger.Debug($"<<");
         }
 
-        void DoTheRest()
+        void ReleaseLicense()
         {
             CallHomeManagerState callHomeState = new CallHomeRepository(new ProductPaths().GetFilePath(ProductPathSymbolicName.DATADIR_General_callhomesettingsDOTxml)).Load();
 
@@ -66,13 +66,11 @@ namespace InstallerHelper.OP
         {
             Logger.Debug($">>");
 
-            int result = 0;
-
             new TroubleshooterCaller().StopProcesses();
 
             Logger.Debug($"<<");
 
-            return result;
+            return 0;
         }
     }
 }

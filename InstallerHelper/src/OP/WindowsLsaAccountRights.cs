@@ -55,20 +55,20 @@ namespace InstallerHelper.OP
                 // Get the policy Handle
                 NativeTypes.LSA_UNICODE_STRING systemName = new NativeTypes.LSA_UNICODE_STRING();
                 
-                NativeTypes.LSA_OBJECT_ATTRIBUTES ObjectAttributes = new NativeTypes.LSA_OBJECT_ATTRIBUTES();
+                NativeTypes.LSA_OBJECT_ATTRIBUTES objectAttributes = new NativeTypes.LSA_OBJECT_ATTRIBUTES();
                 {
-                    ObjectAttributes.Length = 0;
-                    ObjectAttributes.RootDirectory = IntPtr.Zero;
-                    ObjectAttributes.Attributes = 0;
-                    ObjectAttributes.SecurityDescriptor = IntPtr.Zero;
-                    ObjectAttributes.SecurityQualityOfService = IntPtr.Zero;
+                    objectAttributes.Length = 0;
+                    objectAttributes.RootDirectory = IntPtr.Zero;
+                    objectAttributes.Attributes = 0;
+                    objectAttributes.SecurityDescriptor = IntPtr.Zero;
+                    objectAttributes.SecurityQualityOfService = IntPtr.Zero;
                 }
 
                 IntPtr lsaHandle;
 
                 // The NTSTATUS is converted to a Win32 code, and 0 means success.
                 int lsaErrorCode = NativeMethods.LsaNtStatusToWinError
-                                        ( NativeMethods.LsaOpenPolicy(ref systemName, ref ObjectAttributes, PolicyAccessRights, out lsaHandle) );
+                                        ( NativeMethods.LsaOpenPolicy(ref systemName, ref objectAttributes, PolicyAccessRights, out lsaHandle) );
 
                 Logger.Information("Get policy.");
 
