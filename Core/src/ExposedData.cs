@@ -13,7 +13,7 @@ namespace Core
     {
         private static readonly ILogger Logger = LoggerFactory.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
-        // tuple with description and timestamp
+        // Keyed by lower-cased e-mail or "first#last", holding the categories and the latest breach.
 
         private readonly Dictionary<string, Tuple<BreachCategories, string>> exposedDataEntries;
         /// <summary>
@@ -71,7 +71,7 @@ namespace Core
             {
                 using (var streamReader = new StreamReader(filePath))
                 {
-                    var deserialized = (new JsonSerializer()).Deserialize(streamReader, typeof(object));
+                    var deserialized = new JsonSerializer().Deserialize(streamReader, typeof(object));
 
                     if (deserialized == null)
                     {
